@@ -737,7 +737,7 @@ namespace DeployLX.Licensing.v3 {
                 } else {
                     string fn = IsfGetFileName(fileName.Substring(9));
                     using (IsolatedStorageFile isf = GetIsfStore()) {
-                        isf.DeleteFile(Path.Combine(IsfGetDirectoryName(Path.GetDirectoryName(fileName.Substring(9))), fn));
+                        isf.DeleteFile(fn);
                     }
                 }
             } else {

@@ -1,0 +1,3 @@
+namespace DeployLX.Licensing.v3 {
+    internal delegate void ChangeEventHandler(object sender, ChangeEventArgs e);
+}

@@ -1,0 +1,6 @@
+namespace DeployLX.Licensing.v3 {
+    internal enum ErrorSeverity {
+        Low,
+        Normal
+    }
+}

@@ -1,0 +1,5 @@
+namespace DeployLX.Licensing.v3 {
+    internal interface IChangeNotifier {
+        event ChangeEventHandler Changed;
+    }
+}

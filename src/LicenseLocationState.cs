@@ -1,0 +1,7 @@
+namespace DeployLX.Licensing.v3 {
+    internal enum LicenseLocationState {
+        Unknown,
+        Original,
+        Cloned
+    }
+}

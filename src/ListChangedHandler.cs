@@ -1,0 +1,3 @@
+namespace DeployLX.Licensing.v3 {
+    internal delegate void ListChangedHandler(object sender, ListChangeEventArgs e);
+}

@@ -1,0 +1,5 @@
+namespace DeployLX.Licensing.v3 {
+    internal enum SigningMode {
+        EnsureValid
+    }
+}
