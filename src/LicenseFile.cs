@@ -429,7 +429,8 @@ namespace DeployLX.Licensing.v3 {
             if (fileName == null) { throw new ArgumentNullException(StringTable.GetString(706)); }
             try {
                 if (fileName.StartsWith(StringTable.GetString(726))) {
-                    using (IsolatedStorageFileStream ism = new IsolatedStorageFileStream(IsfGetFileName(fileName.Substring(9)), FileMode.Open, FileAccess.Read, GetIsfStore())) {
+                    using (IsolatedStorageFile isf = GetIsfStore())
+                    using (IsolatedStorageFileStream ism = new IsolatedStorageFileStream(IsfGetFileName(fileName.Substring(9)), FileMode.Open, FileAccess.Read, isf)) {
                         this.Load(ism);
                         _location = fileName;
                         _isfLocation = null;
@@ -457,6 +458,7 @@ namespace DeployLX.Licensing.v3 {
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void Load(Stream stream) {
+            AssertNotReadOnly();
             this.Clear();
             int b = stream.ReadByte();
             byte[] bytes;
@@ -821,14 +823,14 @@ namespace DeployLX.Licensing.v3 {
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void LoadFromXml(XmlReader reader) {
+            AssertNotReadOnly();
             _licenses.Clear();
             _metaValues.Clear();
             _resources.Clear();
             if (_superFormTheme != null) {
-                _superFormTheme.Changed -= BubbleChanged;
+                _superFormTheme.Changed -= _superFormTheme_Changed;
                 _superFormTheme = null;
             }
-            AssertNotReadOnly();
             reader.MoveToContent();
             if (reader.EOF) { return; }
             if (reader.Name == StringTable.GetString(288)) {
@@ -877,7 +879,7 @@ namespace DeployLX.Licensing.v3 {
                             st.ReadFromXml(reader);
                             if (st.ShouldSerialize()) {
                                 _superFormTheme = st;
-                                _superFormTheme.Changed += BubbleChanged;
+                                _superFormTheme.Changed += _superFormTheme_Changed;
                             }
                         } else if (elementName == StringTable.GetString(1198)) {
                             reader.Read();
@@ -887,7 +889,7 @@ namespace DeployLX.Licensing.v3 {
                             SecureLicense license = new SecureLicense();
                             license._licenseFile = this;
                             license.ReadFromXml(reader, new byte[32]);
-                            _templateLicense = license;
+                            TemplateLicense = license;
                             _templateLicense._licenseFile = this;
                         } else {
                             reader.Skip();
@@ -1010,6 +1012,7 @@ namespace DeployLX.Licensing.v3 {
             newLicFile._disposition = this._disposition;
             newLicFile._location = this._location;
             newLicFile._metaValues = new LicenseValuesDictionary();
+            newLicFile._metaValues.Changed += new ListChangedHandler(newLicFile._metaValues_Changed);
             newLicFile._saveTo = this._saveTo;
             foreach (DictionaryEntry val in this._metaValues) {
                 newLicFile._metaValues.Add(val.Key as string, val.Value as string);
