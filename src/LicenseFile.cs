@@ -461,7 +461,6 @@ namespace DeployLX.Licensing.v3 {
             AssertNotReadOnly();
             this.Clear();
             int b = stream.ReadByte();
-            byte[] bytes;
             XmlTextReader xr;
             if (b == 88) {
                 byte[] encFileBytes = new byte[4];
