@@ -305,7 +305,7 @@ namespace DeployLX.Licensing.v3 {
             [MethodImpl(MethodImplOptions.NoInlining)]
             set {
                 AssertNotReadOnly();
-                if ((object)_superFormTheme != (object)value) {
+                if (_superFormTheme != value) {
                     SetTheme(value);
                     OnChanged(StringTable.GetString(578));
                 }
@@ -338,7 +338,7 @@ namespace DeployLX.Licensing.v3 {
             [MethodImpl(MethodImplOptions.NoInlining)]
             set {
                 AssertNotReadOnly();
-                if ((object)_templateLicense != (object)value) {
+                if (_templateLicense != value) {
                     if (_templateLicense != null) {
                         ((IChangeNotifier)_templateLicense).Changed -= TemplateLicense_Changed;
                     }
@@ -781,7 +781,7 @@ namespace DeployLX.Licensing.v3 {
                 w.Formatting = Formatting.Indented;
                 w.WriteStartElement(StringTable.GetString(288));
                 if (_id == null) { _id = Guid.NewGuid().ToString(StringTable.GetString(898)); }
-                w.WriteAttributeString(StringTable.GetString(904), _id.ToString());
+                w.WriteAttributeString(StringTable.GetString(904), _id);
 
                 if (_saveTo != LicenseSaveTarget.Specified) { w.WriteAttributeString(StringTable.GetString(912), ((int)_saveTo).ToString()); }
                 if (_releaseVersion != 0) { w.WriteAttributeString(StringTable.GetString(928), _releaseVersion.ToString()); }
@@ -791,7 +791,7 @@ namespace DeployLX.Licensing.v3 {
                 if (_suggestedSaveLocation != null) { w.WriteAttributeString(StringTable.GetString(1070), _suggestedSaveLocation); }
                 foreach (SecureLicense l in _licenses) {
                     if (!l.WriteToXml(w, default(SigningMode), null)) {
-                        throw new SecureLicenseException(StringTable.GetString(1116), (Exception)null, ErrorSeverity.Normal, new object[] { l });
+                        throw new SecureLicenseException(StringTable.GetString(1116), null, ErrorSeverity.Normal, new object[] { l });
                     }
                 }
 
