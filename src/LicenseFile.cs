@@ -889,7 +889,6 @@ namespace DeployLX.Licensing.v3 {
                             license._licenseFile = this;
                             license.ReadFromXml(reader, new byte[32]);
                             TemplateLicense = license;
-                            _templateLicense._licenseFile = this;
                         } else {
                             reader.Skip();
                         }
