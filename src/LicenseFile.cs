@@ -1009,8 +1009,6 @@ namespace DeployLX.Licensing.v3 {
             LicenseFile newLicFile = new LicenseFile();
             newLicFile._disposition = this._disposition;
             newLicFile._location = this._location;
-            newLicFile._metaValues = new LicenseValuesDictionary();
-            newLicFile._metaValues.Changed += new ListChangedHandler(newLicFile._metaValues_Changed);
             newLicFile._saveTo = this._saveTo;
             foreach (DictionaryEntry val in this._metaValues) {
                 newLicFile._metaValues.Add(val.Key as string, val.Value as string);
